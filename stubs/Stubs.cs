@@ -47,7 +47,7 @@ namespace UnityEngine
     {
         string[] paths;
 
-        public static AssetBundle LoadFromStream(Stream stream) => new AssetBundle { paths = new StreamReader(stream).ReadToEnd().Split('\n') };
+        public static AssetBundle LoadFromStream(Stream stream) => new AssetBundle { paths = new StreamReader(stream).ReadToEnd().Trim().Split('\n') };
         public T LoadAsset<T>(string path) where T : Object, new() => Array.IndexOf(paths, path) < 0 ? null : new T { name = path };
     }
 
