@@ -37,7 +37,7 @@ namespace PaimonSkinPlugin
 
             LanguageAPI.Add("PAIMON_SKIN", "Paimon");
             // The same token gets a Japanese string, so the name shows in either language.
-            LanguageAPI.Add("PAIMON_SKIN", "パイモン", "JP");
+            LanguageAPI.Add("PAIMON_SKIN", "パイモン", "ja");
         }
 
         private void AddPaimonSkin()
