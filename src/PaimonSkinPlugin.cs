@@ -51,7 +51,7 @@ namespace PaimonSkinPlugin
             ModelSkinController modelSkinController = bodyPrefab.GetComponentInChildren<ModelSkinController>();
             GameObject root = modelSkinController.gameObject;
 
-            LoadoutAPI.SkinDefInfo testSkin = new LoadoutAPI.SkinDefInfo
+            LoadoutAPI.SkinDefInfo paimonSkin = new LoadoutAPI.SkinDefInfo
             {
                 Icon = LoadoutAPI.CreateSkinIcon(Color.black, Color.white, new Color(0.5f, 0.3f, 0f), Color.white),
                 Name = "PaimonMage",
@@ -96,7 +96,7 @@ namespace PaimonSkinPlugin
             // Array.Resize allocates a new array and rebinds the field, so the new skin is always
             // appended last and the existing skin indices stay unchanged.
             Array.Resize(ref modelSkinController.skins, modelSkinController.skins.Length + 1);
-            modelSkinController.skins[modelSkinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(testSkin);
+            modelSkinController.skins[modelSkinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(paimonSkin);
 
             SkinDef[][] skins = Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
             // BodyCatalog keeps its own per-body skin arrays, so the resized controller array must
